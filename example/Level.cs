@@ -71,9 +71,4 @@ public class Level {
 			Build();
 		return scene;
 	}
-	
-	// The texts and textures that the last frame drew.
-	public List<string> Drawn(){
-		return GUI.drawn.Select(d => d.what).ToList();
-	}
 }

@@ -26,6 +26,11 @@ public class LevelTests {
 		return output.ToString().Split(text).Length - 1;
 	}
 	
+	// The texts and textures that the last frame drew.
+	static string[] Drawn(){
+		return GUI.drawn.Select(d => d.what).ToArray();
+	}
+	
 	// One frame with a press at x,y; the scene it asked for.
 	static string Click(Level level, float x, float y){
 		Input.press = new Vector3(x, y, 0);
@@ -82,11 +87,11 @@ public class LevelTests {
 	public void TutorialShowsItsTextThenTheReadyScreen(){
 		var level = new Level("tutorial=TRY_AGAIN");
 		level.Frame();
-		Assert.Contains("TRY AGAIN", level.Drawn());
-		Assert.DoesNotContain("READY", level.Drawn());
+		Assert.Contains("TRY AGAIN", Drawn());
+		Assert.DoesNotContain("READY", Drawn());
 		Click(level, 640, 540);
 		level.Frame();
-		Assert.Contains("READY", level.Drawn());
+		Assert.Contains("READY", Drawn());
 		Assert.Equal(0, WorldUpdater.state);
 	}
 	
@@ -94,14 +99,14 @@ public class LevelTests {
 	public void ReadyScreenStartsOnAPressAnywhereAndFades(){
 		var level = new Level("level=2");
 		level.Frame();
-		Assert.Contains("READY", level.Drawn());
-		Assert.Contains("level 2", level.Drawn());
+		Assert.Contains("READY", Drawn());
+		Assert.Contains("level 2", Drawn());
 		Assert.Equal(0, Time.timeScale);
 		Click(level, 1200, 700);
 		Assert.Equal(1, WorldUpdater.state);
 		Assert.Equal(1, Time.timeScale);
 		Frames(level, 16);
-		Assert.DoesNotContain("READY", level.Drawn());
+		Assert.DoesNotContain("READY", Drawn());
 	}
 	
 	[Fact]
@@ -111,11 +116,11 @@ public class LevelTests {
 		WorldUpdater.num_clicks = 4;
 		level.Frame();
 		Assert.Equal(new[] { "4/10", "1", "2" }, GUI.drawn.Where(d => d.kind == "Label").Select(d => d.what));
-		Assert.Contains("passenger2", level.Drawn());
+		Assert.Contains("passenger2", Drawn());
 		WorldUpdater.passengers_earned[2] = 2;
 		WorldUpdater.num_clicks = 10;
 		level.Frame();
-		Assert.Contains("passenger2_in", level.Drawn());
+		Assert.Contains("passenger2_in", Drawn());
 		Assert.Equal("0", GUI.drawn.Last(d => d.kind == "Label").what);
 		WorldUpdater.num_clicks = 0;
 		level.Frame();
@@ -129,7 +134,7 @@ public class LevelTests {
 		Assert.Equal(2, WorldUpdater.state);
 		Assert.Equal(0, Time.timeScale);
 		level.Frame();
-		Assert.Contains("PAUSED", level.Drawn());
+		Assert.Contains("PAUSED", Drawn());
 		Click(level, 1000, 550);
 		Assert.Equal(1, WorldUpdater.state);
 		Assert.Equal(1, Time.timeScale);
@@ -203,7 +208,7 @@ public class LevelTests {
 		WorldUpdater.gold_earned = 12;
 		Win(level);
 		Frames(level, 40);
-		Assert.Contains("LEVEL COMPLETE", level.Drawn());
+		Assert.Contains("LEVEL COMPLETE", Drawn());
 		Assert.Equal(2, GUI.drawn.Count(d => d.what == "star" && d.rect.width > 100));
 		Assert.Equal(1, Count("sound: Level complete con yahoo"));
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelComplete_0_1", 0));
@@ -226,9 +231,9 @@ public class LevelTests {
 		var level = Running("targetMoney=10");
 		Win(level);
 		level.Frame();
-		Assert.Contains("TRY AGAIN", level.Drawn());
-		Assert.Contains("Not enough money", level.Drawn());
-		Assert.Contains("Skip level (3 left)", level.Drawn());
+		Assert.Contains("TRY AGAIN", Drawn());
+		Assert.Contains("Not enough money", Drawn());
+		Assert.Contains("Skip level (3 left)", Drawn());
 		Assert.Equal(1, Count("sound: Try again"));
 		Assert.Equal("world1_02", Click(level, 1000, 550));
 		Assert.Equal(2, PlayerPrefs.GetInt("NumberSkipsLeft", 3));
@@ -244,7 +249,7 @@ public class LevelTests {
 		PlayerPrefs.SetInt("NumberSkipsLeft", 0);
 		level = Running("targetMoney=10");
 		Win(level);
-		Assert.DoesNotContain("next", level.Drawn());
+		Assert.DoesNotContain("next", Drawn());
 		Assert.Null(Click(level, 1000, 550));
 	}
 	
@@ -267,9 +272,9 @@ public class LevelTests {
 		var hint = GUI.drawn.Single(d => d.what == "Mind the gap");
 		Assert.True(hint.alpha < 0.1f);
 		Frames(level, 150);
-		Assert.Contains("Mind the gap", level.Drawn());
+		Assert.Contains("Mind the gap", Drawn());
 		Frames(level, 2);
-		Assert.DoesNotContain("Mind the gap", level.Drawn());
+		Assert.DoesNotContain("Mind the gap", Drawn());
 	}
 	
 	[Fact]
