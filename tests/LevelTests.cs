@@ -50,7 +50,8 @@ public class LevelTests {
 		return level;
 	}
 	
-	static void Win(Level level){
+	// The engine reaches its destination, then one frame.
+	static void Arrive(Level level){
 		level.trains[0].finalizado = true;
 		level.trains[0].finalizado_ok = true;
 		level.Frame();
@@ -206,7 +207,7 @@ public class LevelTests {
 		var level = Running("minClicks=4");
 		WorldUpdater.num_clicks = 5;
 		WorldUpdater.gold_earned = 12;
-		Win(level);
+		Arrive(level);
 		Frames(level, 40);
 		Assert.Contains("LEVEL COMPLETE", Drawn());
 		Assert.Equal(2, GUI.drawn.Count(d => d.what == "star" && d.rect.width > 100));
@@ -220,7 +221,7 @@ public class LevelTests {
 		level = Running("minClicks=4");
 		WorldUpdater.num_clicks = 10;
 		WorldUpdater.gold_earned = 50;
-		Win(level);
+		Arrive(level);
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelComplete_0_1", 0));
 		Assert.Equal(12, PlayerPrefs.GetInt("Cookies_0_1", 0));
 		Assert.Equal(1, Count("YOUR_STARS_LEADERBOARD_ID"));
@@ -229,7 +230,7 @@ public class LevelTests {
 	[Fact]
 	public void LossShowsTheCauseAndSpendsASkipOnlyOnALevelWithNoRecord(){
 		var level = Running("targetMoney=10");
-		Win(level);
+		Arrive(level);
 		level.Frame();
 		Assert.Contains("TRY AGAIN", Drawn());
 		Assert.Contains("Not enough money", Drawn());
@@ -241,14 +242,14 @@ public class LevelTests {
 		
 		PlayerPrefs.SetInt("LevelComplete_0_2", 3);
 		level = Running("level=2", "targetMoney=10");
-		Win(level);
+		Arrive(level);
 		Assert.Equal("world1_03", Click(level, 1000, 550));
 		Assert.Equal(2, PlayerPrefs.GetInt("NumberSkipsLeft", 3));
 		Assert.Equal(3, PlayerPrefs.GetInt("LevelComplete_0_2", 0));
 		
 		PlayerPrefs.SetInt("NumberSkipsLeft", 0);
 		level = Running("targetMoney=10");
-		Win(level);
+		Arrive(level);
 		Assert.DoesNotContain("next", Drawn());
 		Assert.Null(Click(level, 1000, 550));
 	}
@@ -256,11 +257,11 @@ public class LevelTests {
 	[Fact]
 	public void NextLevelLoadsTheNextSceneOrTheFinalOne(){
 		var level = Running();
-		Win(level);
+		Arrive(level);
 		Assert.Equal("world1_02", Click(level, 1000, 550));
 		
 		level = Running("level=3");
-		Win(level);
+		Arrive(level);
 		Assert.Equal("world1_03_final", Click(level, 1000, 550));
 	}
 	
@@ -286,7 +287,7 @@ public class LevelTests {
 		Assert.Equal(0, Count("hideAd"));
 		Frames(level, 20);
 		Assert.Equal(1, Count("hideAd"));
-		Win(level);
+		Arrive(level);
 		level.Frame();
 		Assert.Equal(2, Count("showAd"));
 	}
