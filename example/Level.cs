@@ -63,7 +63,8 @@ public class Level {
 		GUI.drawn.Clear();
 		world.OnGUI();
 		Input.press = null;
-		Input.keys.Clear();
+		Input.keysBefore = Input.keys;
+		Input.keys = new HashSet<KeyCode>();
 		
 		var scene = Application.requested;
 		Application.requested = null;

@@ -344,7 +344,7 @@ public class WorldUpdater : MonoBehaviour {
 		// On Android, the menu, back or home key pauses a running level. On the pre-start or pause
 		// screen, or after the finish, it returns to the level menu.
 		if(Application.platform == RuntimePlatform.Android){
-			if(Input.GetKey(KeyCode.Menu) || Input.GetKey(KeyCode.Escape) || Input.GetKey(KeyCode.Home)){
+			if(Input.GetKeyDown(KeyCode.Menu) || Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Home)){
 				
 				if(state == 0){
 					AudioSource.PlayClipAtPoint(click_clip, transform.position);
@@ -382,7 +382,8 @@ public class WorldUpdater : MonoBehaviour {
 			// possible.
 			if(comp.color > 0 && !comp.is_wagon && !comp.finalizado){
 				win = false;
-				error_cause = "WRONG_DESTINATION";
+				if(!loose)
+					error_cause = "WRONG_DESTINATION";
 			}
 			
 			if(!comp.is_wagon && comp.finalizado && !comp.finalizado_ok){
@@ -400,13 +401,14 @@ public class WorldUpdater : MonoBehaviour {
 		
 		for(var i=0;i<4;i++){
 					if(targetPassengers[i] > 0 && passengers_earned[i] < targetPassengers[i]){	
-						error_cause = "MISSING_PASSENGERS";
+						if(!loose)
+							error_cause = "MISSING_PASSENGERS";
 						hasPassengersEnough = false;	
 					}
 				}
 		
-		// A loss outranks everything else. If several checks fail, error_cause keeps the last one
-		// written.
+		// A loss outranks everything else, and a check that is not a loss leaves its cause. If
+		// several checks fail, error_cause keeps the last one written.
 		if(loose)
 			return 1;
 		else if(win){
@@ -610,9 +612,10 @@ public class WorldUpdater : MonoBehaviour {
 						// that scores fewer stars than the stored one never overwrites it.
 						if(ls <= 1 + numStars){
 							PlayerPrefs.SetInt("LevelComplete_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 1 + numStars);
-							// Gold is truncated to int and saved only together with a better star
-							// record.
-							PlayerPrefs.SetInt("Cookies_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, (int) gold_earned);
+							// Gold is truncated to int and saved with a better star record, or at
+							// the same star count when it is more than the saved gold.
+							if(ls < 1 + numStars || (int) gold_earned > PlayerPrefs.GetInt("Cookies_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, 0))
+								PlayerPrefs.SetInt("Cookies_" + MainMenu.currentWorld + "_" + MainMenu.currentLevel, (int) gold_earned);
 							PlayerPrefs.Save();
 							
 							var starsEarned = MainMenu.countTotalEarnedStars();

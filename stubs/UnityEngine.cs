@@ -242,12 +242,13 @@ namespace UnityEngine {
 	
 	public static class Input {
 		// Set by the host for one frame: the press, in GUI coordinates (top-left origin), and the
-		// keys held.
+		// keys held; and the keys held in the frame before.
 		public static Vector3? press;
 		public static HashSet<KeyCode> keys = new HashSet<KeyCode>();
+		public static HashSet<KeyCode> keysBefore = new HashSet<KeyCode>();
 		
-		public static bool GetKey(KeyCode key){
-			return keys.Contains(key);
+		public static bool GetKeyDown(KeyCode key){
+			return keys.Contains(key) && !keysBefore.Contains(key);
 		}
 		
 		public static bool GetMouseButton(int button){

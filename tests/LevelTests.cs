@@ -156,6 +156,10 @@ public class LevelTests {
 		Assert.Null(level.Frame());
 		Assert.Equal(2, WorldUpdater.state);
 		Assert.Equal(0, Time.timeScale);
+		// Still held: the level stays paused.
+		Input.keys.Add(KeyCode.Escape);
+		Assert.Null(level.Frame());
+		Assert.Equal(2, WorldUpdater.state);
 		Input.keys.Add(KeyCode.Menu);
 		Assert.Equal("intro_level", level.Frame());
 		
