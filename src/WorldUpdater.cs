@@ -159,7 +159,7 @@ public class WorldUpdater : MonoBehaviour {
 		// Picks the field of view from the aspect ratio. At 16:9 (1.7777) the factor is 0, giving
 		// FOV 14. At 4:3 (1.333) it is about 1.0, giving FOV 18. Mathf.Lerp clamps the factor to
 		// 0..1, so wider screens stay at 14 and narrower ones at 18.
-		float ratio = ((float) 0 + (float) Screen.width) / ((float) 0 + (float) Screen.height);
+		float ratio = (float) Screen.width / Screen.height;
 		ratio = -2.25f * (ratio - 1.7777f);
 		camera.fieldOfView = Mathf.Lerp(14f, 18f, ratio);
 		
@@ -168,14 +168,14 @@ public class WorldUpdater : MonoBehaviour {
 		var w = Screen.width * (1 - 2*p);
 		// The panel is 90% of the screen width with a 5% margin, keeps the texture's aspect, and
 		// is centred vertically.
-		var h = w * (tex_bg.height) / tex_bg.width;
+		var h = w * tex_bg.height / tex_bg.width;
 		rect_bg = new Rect(Screen.width * p, (Screen.height - h)/2, w, h);
 		
 		float ww;
 		float hh;
 		if(tutorial_image!=null){
 			ww = Screen.width * 0.25f;
-			hh = ww * (tutorial_image.height) / tutorial_image.width;
+			hh = ww * tutorial_image.height / tutorial_image.width;
 			tutorial_img_rect = new Rect(rect_bg.x + rect_bg.width *0.1f, rect_bg.y + rect_bg.height/2 - hh/2, ww, hh);
 		}
 		
@@ -710,7 +710,7 @@ public class WorldUpdater : MonoBehaviour {
 	/// money and TNT, the stars sit at 0.65 of the width.
 	/// </summary>
 	public virtual void showHUD(){
-		Rect r = new Rect();;
+		Rect r = new Rect();
 		var start = true;
 		float start_pos = 1;
 		
@@ -846,7 +846,7 @@ public class WorldUpdater : MonoBehaviour {
 			if(i!=null){
 				// The image is as tall as the panel, keeps its own aspect, and is raised by 20% of
 				// the panel height.
-				tutorial_img_rect2 = new Rect(tutorial_rect.xMin + tutorial_rect.width * 0.01f, tutorial_rect.yMin - tutorial_rect.height * 0.2f, tutorial_rect.height * 1 * i.width / i.height, tutorial_rect.height * 1);
+				tutorial_img_rect2 = new Rect(tutorial_rect.xMin + tutorial_rect.width * 0.01f, tutorial_rect.yMin - tutorial_rect.height * 0.2f, tutorial_rect.height * i.width / i.height, tutorial_rect.height);
 				tutorial_img = i;
 			}else{
 				tutorial_img = null;
@@ -871,19 +871,18 @@ public class WorldUpdater : MonoBehaviour {
 			// on that final call.
 			if(t < 1){
 				var c = GUI.color;
-				var k = t;
-				c.a = k;
+				c.a = t;
 				GUI.color = c;
 			}
 			if(t > 5)
 				tutorial_on = false;
 			
-			UnityEngine.GUI.DrawTexture(tutorial_rect, tutorial_tex);
+			GUI.DrawTexture(tutorial_rect, tutorial_tex);
 			
 			if(tutorial_img != null){
 				MainMenu.showLabel(tutorial_rect.x + tutorial_rect.width*0.1f, tutorial_rect.y, tutorial_rect.width*0.9f, tutorial_rect.height, 34, tutorial_text);
 			
-				UnityEngine.GUI.DrawTexture(tutorial_img_rect2, tutorial_img);
+				GUI.DrawTexture(tutorial_img_rect2, tutorial_img);
 			}else{
 				MainMenu.showLabel(tutorial_rect.x, tutorial_rect.y, tutorial_rect.width, tutorial_rect.height, 34, tutorial_text);
 			}
