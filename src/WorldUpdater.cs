@@ -692,11 +692,11 @@ public class WorldUpdater : MonoBehaviour {
 					
 					if(is_final == 2 || is_final == 3){
 						var s = string.Empty;
-						var iii = LevelSelection.LevelNumbers[MainMenu.currentWorld][MainMenu.currentLevel-1];
+						var level_number = LevelSelection.LevelNumbers[MainMenu.currentWorld][MainMenu.currentLevel-1];
 						
-						if(iii < 10 )
+						if(level_number < 10 )
 							s += "0";
-						s += iii;
+						s += level_number;
 						
 						Application.LoadLevel( LevelSelection.LevelPath[MainMenu.currentWorld] + s + "_final");
 					}else
