@@ -7,7 +7,7 @@ using Xunit;
 // The level keeps its state in statics.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test a job of WorldUpdater, through the example's scene and frames.
+// WorldUpdater played through the example's scene and frames.
 public class LevelTests {
 	StringWriter output = new StringWriter();
 	
